@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds up Time.time in milliseconds over 100 calls and prints the total minus the first reading.
+/// </summary>
+public class MeasurePerf : MonoBehaviour
+{
+	const int runs = 100;
+	static int curRun = 0;
+	static double time = 0;
+	static double startTime = 0;
+
+	public static void Measure()
+	{
+		if (curRun == 0)
+		{
+			time = Time.time * 1000d;
+			startTime = time;
+		}
+		else
+		{
+			time += Time.time * 1000d;
+			// Finish runs on the 101st call; curRun is incremented right after the reset, so the
+			// next cycle starts at 1, not 0.
+			if (curRun >= runs) Finish();
+		}
+
+		curRun++;
+	}
+
+	public static void Finish()
+	{
+		print(time - startTime);
+		curRun = 0;
+	}
+}
