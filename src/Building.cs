@@ -256,7 +256,7 @@ public class Building
 		double oldCD = cd;
 		cd = origCD / (1 + (Controller.upgrades[1].effect + Controller.artifacts[3].effect)/100f) / AbilityMenu.getSpeedBoost();
 		if (isRapid)
-			cd = cd / (2 + (Controller.upgrades[8].effect + Controller.artifacts[8].effect) / 100f);
+			cd = cd / (2 + (Controller.upgrades[8].effect + Controller.artifacts[18].effect) / 100f);
 		// The remaining time is scaled in proportion so the bar keeps its progress when cd
 		// changes. This divides by the old cd, so cd must not be 0.
 		curCD *= cd / oldCD;

@@ -44,7 +44,7 @@ public class GravityCollider : MonoBehaviour
 
             if (HomeMenu.effectsOn)
             {
-                if (MenuControl.s.curState == Constants.C.MenuStates.Ingame || MenuControl.s.curState == Constants.C.MenuStates.Upgrades)
+                if (MenuControl.s.curState == Constants.C.MenuStates.Buildings || MenuControl.s.curState == Constants.C.MenuStates.Upgrades)
                 {
                     GameObject particle = Instantiate(IngameMenu.s.particlePrefab, IngameMenu.s.particlesContainer.transform);
                     particle.transform.position = new Vector3(transform.position.x, transform.position.y, 90);
@@ -88,7 +88,7 @@ public class GravityCollider : MonoBehaviour
 
             GetComponent<Animator>().SetTrigger("Collide");
             Destroy(gameObject, 0.25f);
-            if (MenuControl.s.curState == Constants.C.MenuStates.Ingame || MenuControl.s.curState == Constants.C.MenuStates.Upgrades)
+            if (MenuControl.s.curState == Constants.C.MenuStates.Buildings || MenuControl.s.curState == Constants.C.MenuStates.Upgrades)
             {
                 Music.s.PlayExplosion();
             }

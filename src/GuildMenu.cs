@@ -52,6 +52,7 @@ public class GuildMenu : MonoBehaviour
 
     public void FindGuildBt()
     {
+        StartCoroutine(Database.s.LoadGuilds());
     }
     
     public void FightBossBt()

@@ -105,7 +105,7 @@ public class IngameMenu : MonoBehaviour {
 	}
 	
 	private void Update() {
-		if (MenuControl.s.curState == Constants.C.MenuStates.BuildingsUpgrades || MenuControl.s.curState == Constants.C.MenuStates.Upgrades) {
+		if (MenuControl.s.curState == Constants.C.MenuStates.Buildings || MenuControl.s.curState == Constants.C.MenuStates.Upgrades) {
 			matterLb.text = Converter.Convert(Player.matter);
 			darkmatterLb.text = Converter.Convert(Player.darkmatter);
 			
@@ -117,7 +117,7 @@ public class IngameMenu : MonoBehaviour {
 		//Calculate Tap
 		tapgainArray[(Controller.timer + 1) % 50] = 0;
 
-		if (MenuControl.s.curState == Constants.C.MenuStates.BuildingsUpgrades || MenuControl.s.curState == Constants.C.MenuStates.Upgrades) {
+		if (MenuControl.s.curState == Constants.C.MenuStates.Buildings || MenuControl.s.curState == Constants.C.MenuStates.Upgrades) {
 			// Every 5th tick: recompute idle income and refresh rate labels, which keeps per-frame
 			// work low.
 			if (Controller.timer % 5 == 0) {

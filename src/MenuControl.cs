@@ -164,6 +164,9 @@ public class MenuControl : MonoBehaviour
             case (Constants.C.MenuStates.Update):
                 updateMenu.transform.localPosition = new Vector3(0, 0, 0);
                 break;
+            case (Constants.C.MenuStates.Guild):
+                guildMenu.transform.localPosition = new Vector3(0, 0, 0);
+                break;
             case (Constants.C.MenuStates.Achievements):
                 achievementsMenu.transform.localPosition = new Vector3(0, 0, 0);
                 achievementsMenu.GetComponent<CanvasGroup>().alpha = 1;

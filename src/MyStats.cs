@@ -43,8 +43,6 @@ public class MyStats : MonoBehaviour
     colCritVal.text = Converter.Convert(Controller.s.GetMightyChance()) + "%";
     colCritProdVal.text = Converter.Convert(Controller.s.GetMightyDmg() + 200) + "%";
     timeCritVal.text = Converter.Convert(Controller.artifacts[17].effect + Controller.upgrades[5].effect) + "%";
-    // This figure adds artifacts[18], while Building.recalcTime adds artifacts[8] to the same
-    // upgrade.
     timeCritProdVal.text = Converter.Convert(Controller.artifacts[18].effect + Controller.upgrades[8].effect + 200) + "%";
 }
 

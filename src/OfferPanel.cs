@@ -33,6 +33,8 @@ public class OfferPanel : MonoBehaviour
 
         yes = Constants.C.GetString("Yes");
         no = Constants.C.GetString("No");
+        accept.GetComponent<Button>().onClick.AddListener(acceptOffer);
+        deny.GetComponent<Button>().onClick.AddListener(denyOffer);
     }
 
     /// <summary>
@@ -53,7 +55,7 @@ public class OfferPanel : MonoBehaviour
         // an earlier offer.
         accept.GetComponent<Button>().interactable = true;
         PlayAd.offer = offer;
-        if(offer == Constants.C.Offer.Antimatter)
+        if(offer == Constants.C.Offer.TwiceAM)
         {
             string offerTxt = Constants.C.GetString("OfferAntimatter").Replace("$", Converter.Convert(PrestigeMenu.theoGet));
             setOfferPanelTxts(offerTxt, yes, no);
@@ -122,7 +124,7 @@ public class OfferPanel : MonoBehaviour
         {
             offering = false;
             GetComponent<Animator>().SetBool("active", false);
-            if(PlayAd.offer == Constants.C.Offer.Antimatter)
+            if(PlayAd.offer == Constants.C.Offer.TwiceAM)
             {
                 // Declining the antimatter ad still prestiges, just without the ad bonus.
                 PrestigeMenu.s.prestige(false);
@@ -147,7 +149,7 @@ public class OfferPanel : MonoBehaviour
             // back to true for the chained offer.
             offering = false; rateWaiter--;
             s.GetComponent<Animator>().SetBool("active", false);
-            if (PlayAd.offer == Constants.C.Offer.Antimatter)
+            if (PlayAd.offer == Constants.C.Offer.TwiceAM)
             {
                 PlayAd.s.ShowAd(false);
             }

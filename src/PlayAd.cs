@@ -78,7 +78,7 @@ public class PlayAd : MonoBehaviour
             Player.ChangeMatter(acceptedOfferMatter);
             Toast.s.CreateToast("+" + Converter.Convert(acceptedOfferMatter) + " " + Constants.C.GetString("matter"), 3.0f);
         }
-        else if (offer == Constants.C.Offer.Antimatter)
+        else if (offer == Constants.C.Offer.TwiceAM)
         {
             PrestigeMenu.s.prestige(true);
         }

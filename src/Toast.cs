@@ -12,12 +12,12 @@ public class Toast : MonoBehaviour {
         s = this;
     }
 
-    public void CreateToast(string msg, int duration){
+    public void CreateToast(string msg, float duration){
         StartCoroutine(SendToast(msg, duration));
     }
 
     //Turn on and off the toast bar. Contains 0.2f delay so the "outro" animation can be seen
-    private IEnumerator SendToast(string msg, int duration){
+    private IEnumerator SendToast(string msg, float duration){
         // Each call makes its own toast from the prefab, so several toasts can be on screen at
         // once.
         GameObject panel = Instantiate(prefab);

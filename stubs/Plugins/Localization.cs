@@ -1,0 +1,39 @@
+// Stand-in for the I2 Localization plug-in: English terms read from terms.txt beside the build
+// output (Key=Text, one a line); a term it lacks gives the key.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace I2.Loc
+{
+	public static class ScriptLocalization
+	{
+		private static Dictionary<string, string> terms;
+
+		public static string Get(string Term)
+		{
+			if (terms == null)
+			{
+				terms = new Dictionary<string, string>();
+				string path = Path.Combine(AppContext.BaseDirectory, "terms.txt");
+				if (File.Exists(path))
+					foreach (string line in File.ReadAllLines(path))
+					{
+						int eq = line.IndexOf('=');
+						if (eq > 0 && !line.StartsWith("#"))
+							terms[line.Substring(0, eq)] = line.Substring(eq + 1).Replace("\\n", "\n");
+					}
+			}
+			return terms.TryGetValue(Term, out string text) ? text : Term;
+		}
+	}
+
+	public class LocalizationParamsManager : Behaviour
+	{
+		private readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
+
+		public void SetParameterValue(string ParamName, string ParamValue, bool localize = true) { parameters[ParamName] = ParamValue; }
+		public string GetParameterValue(string ParamName) { return parameters.TryGetValue(ParamName, out string v) ? v : null; }
+	}
+}
