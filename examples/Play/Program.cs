@@ -180,6 +180,8 @@ OBJECT is a member path from a script type, then /child steps by name, e.g. Cont
 		}
 		if (typeof(T) == typeof(GameObject))
 			return (T)(object)AsGameObject(current);
+		if (typeof(Component).IsAssignableFrom(typeof(T)))
+			return (T)(object)AsGameObject(current).GetComponent(typeof(T));
 		return (T)current;
 	}
 
