@@ -71,7 +71,7 @@ public abstract class Game : IDisposable
 	protected static void Wait(float seconds) { Host.Play(seconds); }
 	protected string Printed { get { return output.ToString(); } }
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		Console.SetOut(console);
 		Host.Reset();

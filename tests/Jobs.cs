@@ -302,6 +302,20 @@ public class Jobs : Game
 	}
 
 	[Fact]
+	public void J23_EditThePlayerName()
+	{
+		Start();
+		Run("call NamePanel.EditNameBt");
+		Run("type NamePanel.nameField Zed");
+		Run("call NamePanel.OnValueChanged");
+		Assert.True(NamePanel.s.acceptBt.interactable);
+		Run("call NamePanel.AcceptName");
+		Assert.Equal("Zed: 1", TapBuilding.s.nameTxt.text);
+		Run("call NamePanel.Close");
+		Assert.Equal("God Of Taps", Player.name);
+	}
+
+	[Fact]
 	public void J24_StatsPanel()
 	{
 		Start();
