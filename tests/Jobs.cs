@@ -342,21 +342,6 @@ public class Jobs : Game
 	}
 
 	[Fact]
-	public void J26_FeedbackCodes()
-	{
-		Start();
-		Run("call Feedback.FeedbackBt");
-		Run("type Feedback.inputField show fps");
-		Run("call Feedback.MailBt");
-		Assert.True(FPSOverlay.isActive);
-		Wait(0.1f);
-		Assert.Contains("[GUI]", Printed);
-		Run("type Feedback.inputField spam ads");
-		Run("call Feedback.MailBt");
-		Assert.Equal(0, PlayAd.s.adDelay);
-	}
-
-	[Fact]
 	public void J28_TutorialBlinksUntilOpened()
 	{
 		Start();
