@@ -45,7 +45,8 @@ OBJECT is a member path from a script type, then /child steps by name, e.g. Cont
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("! " + (e is TargetInvocationException ? e.InnerException : e).Message);
+				Exception error = e is TargetInvocationException ? e.InnerException : e;
+				Console.WriteLine("! " + error.GetType().Name + ": " + error.Message);
 			}
 		}
 	}

@@ -43,7 +43,7 @@ public static class Scenes
 			gameManager.AddComponent(t);
 
 		IngameMenu ingame = Screen<IngameMenu>("IngameMenu");
-		Screen<TapBuilding>("TapBuilding");
+		TapBuilding tapBuilding = Screen<TapBuilding>("TapBuilding");
 		HomeMenu home = Screen<HomeMenu>("HomeMenu");
 		var musicGO = new GameObject("Music");
 		AudioSource musicSource = musicGO.AddComponent<AudioSource>();
@@ -95,6 +95,10 @@ public static class Scenes
 		menu.offerPanel = offer.gameObject;
 		menu.buildingsBt.gameObject.AddComponent<ClickSound>();
 
+		// The tap building's buy button is the one the play screen enables by the matter held.
+		ingame.tapBuyBt = tapBuilding.TF.Find("Cost").gameObject.AddComponent<Button>();
+		// An achievement's reward button starts locked until its tier is reached.
+		controller.achievementPF.transform.Find("Reward").GetComponent<Button>().interactable = false;
 		controller.achievementsList = menu.achievementsMenu.transform;
 		controller.colliderSprites = new Sprite[31];
 		for (int i = 0; i < 31; i++)
