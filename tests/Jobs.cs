@@ -75,6 +75,7 @@ public class Jobs : Game
 	{
 		Start();
 		Player.matter = 10;
+		Wait(0.1f);
 		Run("call TapBuilding.UpgradeTapBt");
 		Assert.Equal(2, TapBuilding.owned);
 		Assert.Equal(0, Player.matter, 6);
