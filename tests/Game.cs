@@ -76,5 +76,7 @@ public abstract class Game : IDisposable
 		Console.SetOut(console);
 		Host.Reset();
 		Environment.SetEnvironmentVariable("http_proxy", null);
+		foreach (string dir in Directory.GetDirectories(Path.GetTempPath(), Path.GetFileName(dataDir) + "*"))
+			Directory.Delete(dir, true);
 	}
 }
