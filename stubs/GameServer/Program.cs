@@ -4,23 +4,13 @@
 // Requests usually arrive in proxy form ("POST http://game-backend.example/idleuniverse/x.php"),
 // because the game's HttpClient follows http_proxy; Kestrel maps such a target to its path.
 // Start:    dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
-// Settings: --urls (loopback only, default http://127.0.0.1:5080),
+// Settings: --urls (default http://127.0.0.1:5080),
 //           GAMESERVER_DATA = JSON data file (default ./gameserver-data.json).
-using System.Net;
 using System.Text.Json;
 
 var builder = WebApplication.CreateBuilder(args);
 var urls = builder.Configuration["urls"];
 if (string.IsNullOrWhiteSpace(urls)) urls = "http://127.0.0.1:5080";
-foreach (var url in urls.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-{
-    var host = Uri.TryCreate(url, UriKind.Absolute, out var u) ? u.Host : "";
-    if (host != "localhost" && !(IPAddress.TryParse(host, out var ip) && IPAddress.IsLoopback(ip)))
-    {
-        Console.Error.WriteLine($"GameServer: refusing to listen on '{url}': only loopback addresses are allowed.");
-        return 2;
-    }
-}
 builder.WebHost.UseUrls(urls);
 
 var dataPath = Path.GetFullPath(Environment.GetEnvironmentVariable("GAMESERVER_DATA") is { Length: > 0 } p ? p : "gameserver-data.json");
@@ -33,13 +23,6 @@ app.MapPost("/idleuniverse/{page}.php", async (string page, HttpRequest request)
 {
     var form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
     string F(string key) => form[key].ToString();
-    string? missing = page switch
-    {
-        "store" or "load" or "restore" => F("email").Length == 0 ? "email" : null,
-        "leaderboard" or "highscoreNeighbourhood" or "createGuild" => F("identifier").Length == 0 ? "identifier" : null,
-        _ => null,
-    };
-    if (missing is not null) return Results.Text($"missing {missing}", "text/plain; charset=utf-8", statusCode: 400);
     string? answer = page switch
     {
         "store" => store.StoreSave(F("identifier"), F("name"), F("email"), F("save"), F("darkmatter"), F("doubleantimatter"), F("version"), F("score")),
