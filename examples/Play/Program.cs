@@ -104,7 +104,7 @@ OBJECT is a member path from a script type, then /child steps by name, e.g. Cont
 			case "show":
 				object value = Resolve<object>(words[1]);
 				if (value is GameObject || value is Component)
-					Show(Resolve<GameObject>(words[1]).transform, words[1]);
+					Show(AsGameObject(value).transform, words[1]);
 				else
 					Console.WriteLine(words[1] + " = " + Format(value));
 				break;

@@ -177,11 +177,13 @@ namespace UnityEngine
 					Call(mb, "Start");
 				}
 			Rigidbody2D.Step();
-			foreach (MonoBehaviour mb in Behaviours())
-				if (mb.started && IsLive(mb.gameObject))
+			// Behaviours added after Start are not started, so one list serves the frame's phases.
+			List<MonoBehaviour> live = Behaviours();
+			foreach (MonoBehaviour mb in live)
+				if (mb.started && mb.enabled && IsLive(mb.gameObject))
 					Call(mb, "FixedUpdate");
-			foreach (MonoBehaviour mb in Behaviours())
-				if (mb.started && IsLive(mb.gameObject))
+			foreach (MonoBehaviour mb in live)
+				if (mb.started && mb.enabled && IsLive(mb.gameObject))
 					Call(mb, "Update");
 			Input.pressed.Clear();
 			foreach (Coroutine c in coroutines.ToList())
@@ -193,8 +195,8 @@ namespace UnityEngine
 				later.Remove(l);
 				l.action();
 			}
-			foreach (MonoBehaviour mb in Behaviours())
-				if (mb.started && IsLive(mb.gameObject))
+			foreach (MonoBehaviour mb in live)
+				if (mb.started && mb.enabled && IsLive(mb.gameObject))
 					Call(mb, "OnGUI");
 			foreach (var d in destroys.ToList())
 				if (d.due <= time + 1e-6)

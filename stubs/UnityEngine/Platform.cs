@@ -147,7 +147,7 @@ namespace UnityEngine
 		public static string deviceModel { get { return "Stand-in device"; } }
 	}
 
-	/// <summary>Kept in a file under persistentDataPath, so that saves and settings survive a restart.</summary>
+	/// <summary>Written to a file under persistentDataPath on Save, so that saves and settings survive a restart.</summary>
 	public static class PlayerPrefs
 	{
 		private static Dictionary<string, JsonElement> values;
@@ -170,11 +170,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static void Set(string key, object value)
-		{
-			Values[key] = JsonSerializer.SerializeToElement(value);
-			Save();
-		}
+		private static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Set(key, value); }
@@ -196,17 +192,7 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : string.Empty;
 		}
 
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
+		public static void DeleteKey(string key) { Values.Remove(key); }
 
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 	}
