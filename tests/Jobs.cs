@@ -233,7 +233,7 @@ public class Jobs : Game
 		Run("call DailyReward.dailyRewardsBt");
 		Wait(0.1f);
 		Assert.False(DailyReward.s.claimBt.interactable);
-		Assert.Equal(C.GetString("RewardMsg"), DailyReward.s.info.text);
+		Assert.Matches(@"^Next daily reward in 22h \d+m \d+s$", DailyReward.s.info.text);
 	}
 
 	[Fact]

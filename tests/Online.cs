@@ -60,7 +60,7 @@ public class Online : Game
 		for (int i = 0; i < 100; i++)
 		{
 			string mail = Directory.Exists(spool) ? Directory.GetFiles(spool).Where(f => File.GetLastWriteTime(f) >= started).Select(File.ReadAllText)
-				.FirstOrDefault(m => m.Contains("Subject: Idle Universe " + subject)) : null;
+				.FirstOrDefault(m => m.Contains(" " + subject + "\n")) : null;
 			if (mail != null)
 				return mail.Replace("=\n", string.Empty).Replace("=0A", "\n").Replace("=3D", "=");
 			Thread.Sleep(100);

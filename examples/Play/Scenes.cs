@@ -1,3 +1,4 @@
+using I2.Loc;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,12 +10,10 @@ using UnityEngine.UI;
 /// </summary>
 public static class Scenes
 {
-	public const string Game = "IdleUniverse";
-
 	public static void Register()
 	{
 		Host.RegisterScene("Splash", () => new GameObject("Splash").AddComponent<Splash>());
-		Host.RegisterScene(Game, BuildGame);
+		Host.RegisterScene("*", BuildGame);
 	}
 
 	private static T Screen<T>(string name) where T : Component
@@ -64,7 +63,10 @@ public static class Scenes
 		Screen<TutorialPanel>("TutorialPanel");
 		SystemMailPanel systemMail = Screen<SystemMailPanel>("SystemMailPanel");
 		Children<SystemMailEntry>(systemMail.transform, "SystemMailEntry", 1);
-		Animator daily = Screen<DailyReward>("DailyReward").GetComponent<Animator>();
+		DailyReward dailyReward = Screen<DailyReward>("DailyReward");
+		// The countdown's parameters fill the info text on its own object.
+		dailyReward.param = dailyReward.info.gameObject.AddComponent<LocalizationParamsManager>();
+		Animator daily = dailyReward.GetComponent<Animator>();
 		daily.LeadsTo("show", "InfoShowAnim");
 		daily.LeadsTo("hide", "Hidden");
 		Feedback feedback = Screen<Feedback>("Feedback");

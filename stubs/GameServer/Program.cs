@@ -1,7 +1,7 @@
 // Local stand-in for the game's web server (game-backend.example), which can't be had here.
 //
-// Answers the form posts of src/Database.cs under /idleuniverse/*.php with plain text.
-// Requests usually arrive in proxy form ("POST http://game-backend.example/idleuniverse/x.php"),
+// Answers the form posts of src/Database.cs under the game's folder (/{folder}/*.php) with plain text.
+// Requests usually arrive in proxy form ("POST http://game-backend.example/{the game's folder}/x.php"),
 // because the game's HttpClient follows http_proxy; Kestrel maps such a target to its path.
 // Start:    dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
 // Settings: --urls (default http://127.0.0.1:5080),
@@ -19,7 +19,7 @@ var store = new Store(dataPath);
 var app = builder.Build();
 app.Logger.LogInformation("GameServer data file: {Path}", dataPath);
 
-app.MapPost("/idleuniverse/{page}.php", async (string page, HttpRequest request) =>
+app.MapPost("/{folder}/{page}.php", async (string page, HttpRequest request) =>
 {
     var form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
     string F(string key) => form[key].ToString();

@@ -33,7 +33,16 @@ namespace I2.Loc
 	{
 		private readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
 
-		public void SetParameterValue(string ParamName, string ParamValue, bool localize = true) { parameters[ParamName] = ParamValue; }
+		/// <summary>Stores the value and puts it in place of {[NAME]} in the text on this object.</summary>
+		public void SetParameterValue(string ParamName, string ParamValue, bool localize = true)
+		{
+			parameters[ParamName] = ParamValue;
+			string tag = "{[" + ParamName + "]}";
+			if (gameObject.TryGetComponent(out UnityEngine.UI.Text text))
+				text.text = text.text.Replace(tag, ParamValue);
+			if (gameObject.TryGetComponent(out TMPro.TextMeshProUGUI textMesh))
+				textMesh.text = textMesh.text.Replace(tag, ParamValue);
+		}
 		public string GetParameterValue(string ParamName) { return parameters.TryGetValue(ParamName, out string v) ? v : null; }
 	}
 }

@@ -39,7 +39,7 @@ namespace UnityEngine
 	{
 		public static bool quitRequested;
 
-		/// <summary>Registers the code that builds a scene, as the scene file would.</summary>
+		/// <summary>Registers the code that builds a scene, as the scene file would; "*" builds every scene that has no builder of its own.</summary>
 		public static void RegisterScene(string name, Action build) { Engine.builders[name] = build; }
 
 		/// <summary>An object outside every scene, as a prefab asset is: not found, not updated.</summary>
@@ -330,7 +330,7 @@ namespace UnityEngine
 			building = data;
 			try
 			{
-				builders[name]();
+				(builders.TryGetValue(name, out Action build) ? build : builders["*"])();
 			}
 			finally
 			{
