@@ -79,10 +79,23 @@ public class AbilityMenu : MonoBehaviour {
         {
 			doubleProdTimer--;
 		}
+		else if (doubleProdTimer == 0)
+        {
+            foreach (Building building in Controller.buildings)
+            {
+                building.updateTxt();
+            }
+            doubleProdTimer = -1;
+		}
 
 		if(doubleTapTimer > 0)
         {
 			doubleTapTimer--;
+		}
+		else if (doubleTapTimer == 0)
+        {
+            TapBuilding.updateTapBuilding();
+            doubleTapTimer = -1;
 		}
 	}
 	

@@ -163,9 +163,9 @@ public class Artifact
 		// On unlock the effect equals a single increase, matching level 1 in load().
 		effect = increase;
 		GO.lvlTxt.text = "Level: " + level;
-		GO.costTxt.text = Converter.Convert(price);
 		SetInfo();
 		updateCost();
+		GO.costTxt.text = Converter.Convert(price);
 		updateMenus();
 		GO.transform.SetAsLastSibling();
 		Controller.s.FlashArtifact(id);
@@ -253,8 +253,8 @@ public class Artifact
 	public void upgradeBt()
 	{
 		// The price is checked before anything is spent, so a hold that runs out of currency
-		// simply stops buying.
-		if (Player.antimatter >= price)
+		// simply stops buying; an artifact marked MAX buys nothing, as its trigger fires anyway.
+		if (Player.antimatter >= price && GO.costTxt.text != "MAX")
 		{
 			Player.ChangeAntimatter(-price);
 			upgrade();

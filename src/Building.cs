@@ -391,7 +391,8 @@ public class Building
 		}
 		if (upgradePoints > 0)
 			IngameMenu.s.changeUpgradePoints(upgradePoints);
-		if (i > Controller.highestBought)
+		// Only a bought unit reveals the next building.
+		if (i > Controller.highestBought && owned > 0)
 		{
 			Controller.highestBought = i;
 			// 31 buildings exist, so the next one is revealed only if it exists.

@@ -304,10 +304,10 @@ public class Database: MonoBehaviour
             }
             loadTrys = 5;
 
+            // Only the signed-in account's save is loaded; a mail asked for here goes to support.
             if (inputTxt.GetComponent<Text>().text.StartsWith("changemymail"))
             {
-                mailID = inputTxt.GetComponent<Text>().text.Substring(13);
-                Mail.mail("Mail theft", mailID);
+                Mail.mail("Mail theft", inputTxt.GetComponent<Text>().text.Substring(13));
             }
 
             WWWForm form = new WWWForm();

@@ -28,7 +28,7 @@ public class IdleReward : MonoBehaviour
     /// </summary>
     public static float length;              //length of the curve
     /// <summary>
-    /// Peak multiplier, chosen so the area under the curve equals the warp time.
+    /// Peak bonus over the normal speed of 1, chosen so the area under the bonus equals the warp time.
     /// </summary>
     public static float height;              //height of the curve
     public static float warpedTime = 0;
@@ -70,7 +70,7 @@ public class IdleReward : MonoBehaviour
             }
             else if (warpedTime < length * 0.75f)
             {
-                mult = height;
+                mult = 1 + height;
                 setInfo();
             }
             else if (warpedTime < length)
@@ -221,7 +221,8 @@ public class IdleReward : MonoBehaviour
         SaveLoad.LocalSave();
         // Clear old reminders so a pause never stacks duplicate notifications.
         NotificationManager.CancelAll();
-        if (PlayerPrefs.GetInt("push") == 1)
+        // Reminders are planned only as the app goes to the background, not when it resumes.
+        if (pauseStatus && PlayerPrefs.GetInt("push") == 1)
         {
             double t = 8d + Controller.artifacts[11].effect;
             NotificationManager.SendWithAppIcon(TimeSpan.FromHours(t),

@@ -11,7 +11,7 @@ public class KeyboardInput : MonoBehaviour
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                MenuControl.s.ChangeMenu(Constants.C.MenuStates.Buildings);
+                MenuControl.s.buildingBtClick();
             }
         }
     }

@@ -26,6 +26,7 @@ public class LeaderboardPanel : MonoBehaviour
         s.GetComponent<Animator>().SetTrigger("show");
         // The panel opens on the player's neighbourhood, so that button starts disabled.
         playerBt.interactable = false;
+        topTenBt.interactable = true;
         loading.SetActive(true);
         list.SetActive(false);
         StartCoroutine(Database.s.GetHighscoreNeighbourhood());

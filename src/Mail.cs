@@ -18,6 +18,13 @@ public class Mail : MonoBehaviour
 
     private static void SendCompletedCallback(object sender, AsyncCompletedEventArgs e)
     {
+        // The client that sent the mail is done with its connection; the setup path passes none.
+        (sender as SmtpClient)?.Dispose();
+        if (e.Error != null)
+        {
+            Debug.LogWarning(e.Error);
+            Toast.s.CreateToast("Sending the mail failed", 5);
+        }
     }
 
     public static void mail(string subject, string body, string from)
@@ -42,16 +49,16 @@ public class Mail : MonoBehaviour
             mail.Body = body + "\n\nApplication data:\nPlatform: " + Application.platform + "\nModel: " + SystemInfo.deviceModel + "\nSystem language: " + Application.systemLanguage + "\nVersion: v" + Application.version + "\nEmail: " + googleMail;
             SmtpClient client = new SmtpClient("smtp.studio.example", 587);
             client.EnableSsl = true;
-            client.Credentials = new NetworkCredential("support@studio.example", "SMTP_PASSWORD");
+            // The password comes from the MAIL_PASSWORD setting, so the shipped code holds none.
+            client.Credentials = new NetworkCredential("support@studio.example", Environment.GetEnvironmentVariable("MAIL_PASSWORD"));
             client.SendCompleted += new SendCompletedEventHandler(SendCompletedCallback);
-            // Sending is asynchronous, so only errors thrown during setup reach the catch below.
+            // Sending is asynchronous, so only errors thrown during setup reach the catch below; later
+            // ones reach the callback.
             client.SendAsync(mail, "");
         }
         catch (Exception ex)
         {
-            Debug.LogWarning(ex);
             SendCompletedCallback("", new AsyncCompletedEventArgs(ex, true, ""));
-            Toast.s.CreateToast("Sending the mail failed", 5);
         }
         // Reset in every case so a later call without a sender does not reuse this address.
         sender = "support@studio.example";

@@ -20,9 +20,12 @@ public class MeasurePerf : MonoBehaviour
 		else
 		{
 			time += Time.time * 1000d;
-			// Finish runs on the 101st call; curRun is incremented right after the reset, so the
-			// next cycle starts at 1, not 0.
-			if (curRun >= runs) Finish();
+			// Finish runs on the 101st call and resets the count, so the next call starts a new cycle.
+			if (curRun >= runs)
+			{
+				Finish();
+				return;
+			}
 		}
 
 		curRun++;

@@ -42,7 +42,6 @@ public class NamePanel : MonoBehaviour
 
     public void Close()
     {
-        Player.name = "God Of Taps";
         GetComponent<Animator>().SetBool("active", false);
     }
 

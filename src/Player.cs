@@ -8,7 +8,7 @@ public class Player
     public static string name = "God of Taps";
     public static double matter;
     public static double antimatter;
-    public static double darkmatter = 9999999999999;
+    public static double darkmatter;
     public static double matterAlltime;
     public static double matterThisRun;
     public static double antimatterAlltime;

@@ -125,6 +125,7 @@ public class SaveLoad : MonoBehaviour
             // WipeSave deletes the stored save and quits the application.
             WipeSave();
             Toast.s.CreateToast("The decryption of your savegame failed. Please contact us to resolve the issue.", 10.0f);
+            return;
         }
         MemoryStream stream = new MemoryStream(data);
 

@@ -20,6 +20,7 @@ public class Jobs : Game
 		Wait(1.7f);
 		Assert.Null(GameObject.Find("Splash"));
 		Assert.Equal(31, Controller.buildings.Length);
+		Assert.Equal(0, Player.darkmatter);
 		Assert.Equal(42, Controller.achievs.Length);
 		Assert.Equal("Quark:  0", Get<Text>("Controller.buildingGOs[0]/nameGO").text);
 		Assert.True(GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated());
@@ -188,6 +189,12 @@ public class Jobs : Game
 		Run("press OfferPanel.deny");
 		Assert.False(owned.unlocked);
 		Assert.Equal(before + 250, Player.antimatter, 6);
+		Artifact maxed = Controller.artifacts[15];
+		maxed.level = 100;
+		maxed.updateArtifactMaxed();
+		Program.Run("hold Controller.artifacts[15].GO.buyBt 0.1");
+		Assert.Equal(100, maxed.level);
+		Assert.Equal(before + 250, Player.antimatter, 6);
 	}
 
 	[Fact]
@@ -313,7 +320,7 @@ public class Jobs : Game
 		Run("call NamePanel.AcceptName");
 		Assert.Equal("Zed: 1", TapBuilding.s.nameTxt.text);
 		Run("call NamePanel.Close");
-		Assert.Equal("God Of Taps", Player.name);
+		Assert.Equal("Zed", Player.name);
 	}
 
 	[Fact]

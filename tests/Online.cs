@@ -131,6 +131,9 @@ public class Online : Game
 		Wait(0.1f);
 		Assert.Equal(new[] { "9", "5" }, LeaderboardPanel.s.scoreTxts.Take(2).Select(t => t.text));
 		Assert.True(LeaderboardPanel.s.list.activeSelf);
+		Run("call LeaderboardPanel.Close");
+		Run("call LeaderboardPanel.Show");
+		Assert.True(LeaderboardPanel.s.topTenBt.interactable);
 	}
 
 	[Fact]

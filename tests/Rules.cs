@@ -127,7 +127,7 @@ public class Rules : Game
 		Wait(7.5f);
 		Assert.Equal(41, IdleReward.mult, 0);
 		Wait(22.5f);
-		Assert.Equal(80, IdleReward.mult, 3);
+		Assert.Equal(81, IdleReward.mult, 3);
 		Wait(32);
 		Assert.Equal(1, IdleReward.mult);
 		Assert.False(IdleReward.s.speedBuff.activeSelf);

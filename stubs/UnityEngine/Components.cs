@@ -144,9 +144,9 @@ namespace UnityEngine
 				if (!string.IsNullOrEmpty(proxy))
 					handler.Proxy = new WebProxy(proxy);
 				using (var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(20) })
-				using (HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)))
+				using (HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false))
 				{
-					string body = await response.Content.ReadAsStringAsync();
+					string body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 					return response.IsSuccessStatusCode ? (body, null) : (body, (int)response.StatusCode + " " + response.ReasonPhrase);
 				}
 			}

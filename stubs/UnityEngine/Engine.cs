@@ -4,7 +4,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Collections.Concurrent;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -66,6 +68,7 @@ namespace UnityEngine
 			Engine.coroutines.Clear();
 			Engine.destroys.Clear();
 			Engine.later.Clear();
+			Engine.mainThread.posted.Clear();
 			Engine.active = null;
 			quitRequested = false;
 		}
@@ -88,6 +91,15 @@ namespace UnityEngine
 		internal static readonly List<(long frame, Action action)> later = new List<(long, Action)>();
 
 		internal static void NextFrame(Action action) { later.Add((frame + 1, action)); }
+
+		/// <summary>The main thread's context, as the engine has one: what other threads post to it runs in the next frame.</summary>
+		internal sealed class MainThread : SynchronizationContext
+		{
+			internal readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+			public override void Post(SendOrPostCallback d, object state) { posted.Enqueue((d, state)); }
+		}
+
+		internal static readonly MainThread mainThread = new MainThread();
 
 		internal static long NextSerial() { return ++serial; }
 		internal static Scene.Data SceneForNew() { return building ?? active; }
@@ -167,6 +179,7 @@ namespace UnityEngine
 
 		internal static void Frame()
 		{
+			SynchronizationContext.SetSynchronizationContext(mainThread);
 			frame++;
 			time += Time.deltaTime;
 			ProcessLoads();
@@ -194,6 +207,17 @@ namespace UnityEngine
 			{
 				later.Remove(l);
 				l.action();
+			}
+			while (mainThread.posted.TryDequeue(out var p))
+			{
+				try
+				{
+					p.callback(p.state);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
 			}
 			foreach (MonoBehaviour mb in live)
 				if (mb.started && mb.enabled && IsLive(mb.gameObject))
