@@ -12,7 +12,7 @@ public class Database: MonoBehaviour
 
     private const string hash = "YOUR_API_HASH";
 
-    private const string baseURL = "http://game-backend.example/idleuniverse/";
+    private const string baseURL = "https://game-backend.example/idleuniverse/";
 	private const string storeURL =  baseURL + "store.php";
     private const string createGuildURL = baseURL + "createGuild.php";
     private const string loadGuildsURL = baseURL + "loadGuilds.php";

@@ -1,17 +1,32 @@
 // Local stand-in for the game's web server (game-backend.example), which can't be had here.
 //
 // Answers the form posts of src/Database.cs under the game's folder (/{folder}/*.php) with plain text.
-// Requests usually arrive in proxy form ("POST http://game-backend.example/{the game's folder}/x.php"),
-// because the game's HttpClient follows http_proxy; Kestrel maps such a target to its path.
-// Start:    dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
-// Settings: --urls (default http://127.0.0.1:5080),
+// The game posts to https://game-backend.example/ and its HttpClient follows http_proxy, so each
+// connection opens with "CONNECT game-backend.example:443"; this server is that proxy too: it answers
+// 200, then serves TLS with the certificate that stubs/certificate.sh makes and trusts.
+// Start:    bash stubs/certificate.sh game-backend.example game-backend-stand-in && dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:5080
+// Settings: --urls (default http://127.0.0.1:5080; the port for the proxy's CONNECT),
 //           GAMESERVER_DATA = JSON data file (default ./gameserver-data.json).
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.Connections;
 
 var builder = WebApplication.CreateBuilder(args);
 var urls = builder.Configuration["urls"];
 if (string.IsNullOrWhiteSpace(urls)) urls = "http://127.0.0.1:5080";
 builder.WebHost.UseUrls(urls);
+var certificate = X509Certificate2.CreateFromPemFile(
+    "/usr/local/share/ca-certificates/game-backend-stand-in/game-backend.example.crt",
+    "/etc/ssl/private/game-backend-stand-in/game-backend.example.key");
+builder.WebHost.ConfigureKestrel(o => o.ConfigureEndpointDefaults(listen =>
+{
+    listen.Use(next => async connection =>
+    {
+        if (await AcceptConnect(connection)) await next(connection);
+    });
+    listen.UseHttps(certificate);
+}));
 
 var dataPath = Path.GetFullPath(Environment.GetEnvironmentVariable("GAMESERVER_DATA") is { Length: > 0 } p ? p : "gameserver-data.json");
 var store = new Store(dataPath);
@@ -41,6 +56,30 @@ app.MapFallback(() => Results.NotFound());
 
 app.Run();
 return 0;
+
+// Reads the request head that opens a connection: a CONNECT is answered 200 and the TLS follows; anything else, 400.
+static async Task<bool> AcceptConnect(ConnectionContext connection)
+{
+    var input = connection.Transport.Input;
+    while (true)
+    {
+        var result = await input.ReadAsync();
+        var buffer = result.Buffer;
+        var head = Encoding.Latin1.GetString(buffer);
+        var end = head.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+        if (end >= 0)
+        {
+            input.AdvanceTo(buffer.GetPosition(end + 4));
+            var connect = head.StartsWith("CONNECT ", StringComparison.Ordinal);
+            await connection.Transport.Output.WriteAsync(Encoding.ASCII.GetBytes(connect
+                ? "HTTP/1.1 200 Connection established\r\n\r\n"
+                : "HTTP/1.1 400 Bad Request\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+            return connect;
+        }
+        input.AdvanceTo(buffer.Start, buffer.End);
+        if (result.IsCompleted || buffer.Length > 8192) return false;   // closed (a port check) or no head
+    }
+}
 
 class PlayerData
 {

@@ -3,10 +3,10 @@
 #
 # src/Mail.cs sends with System.Net.Mail.SmtpClient to smtp.studio.example:587 with EnableSsl = true
 # (STARTTLS) and credentials. This script makes that work on this machine, idempotently and quietly:
-#   1. installs python3-aiosmtpd, openssl and ca-certificates with apt-get if missing;
-#   2. maps smtp.studio.example to 127.0.0.1 in /etc/hosts;
-#   3. makes a self-signed certificate for smtp.studio.example once and adds it to the system
-#      trust store (update-ca-certificates), which .NET uses on Linux to check the STARTTLS certificate;
+#   1. makes a self-signed certificate for smtp.studio.example once and adds it to the system
+#      trust store with stubs/certificate.sh, so that .NET on Linux trusts the STARTTLS certificate;
+#   2. installs python3-aiosmtpd with apt-get if missing;
+#   3. maps smtp.studio.example to 127.0.0.1 in /etc/hosts;
 #   4. starts aiosmtpd's own CLI on 127.0.0.1:587 with STARTTLS, storing every message with its
 #      Mailbox handler as a Maildir in $MAIL_SPOOL (default /tmp/game-mail): $MAIL_SPOOL/new/<file>;
 #   5. waits until the port answers.
@@ -24,50 +24,17 @@ MAIL_SPOOL=${MAIL_SPOOL:-/tmp/game-mail}
 MAIL_SPOOL=$(realpath -m -- "$MAIL_SPOOL")
 PID_FILE=$MAIL_SPOOL.pid
 LOG_FILE=$MAIL_SPOOL.log
-CERT_DIR=/usr/local/share/ca-certificates/studio-mail-stand-in
-KEY_DIR=/etc/ssl/private/studio-mail-stand-in
-CERT=$CERT_DIR/$HOST.crt
-KEY=$KEY_DIR/$HOST.key
-BUNDLE=/etc/ssl/certs/ca-certificates.crt
 
-die() { echo "mailserver.sh: $*" >&2; exit 1; }
+# 1. Self-signed certificate, made once, trusted system-wide: this sets CERT and KEY and brings die,
+# quietly and need.
+source "$(dirname "$0")/../certificate.sh" "$HOST" studio-mail-stand-in
 
-# Run a command, showing its output only if it fails.
-quietly() {
-    local out
-    if ! out=$("$@" 2>&1); then
-        printf '%s\n' "$out" >&2
-        die "failed: $*"
-    fi
-}
+# 2. Packages.
+need python3-aiosmtpd
 
-# 1. Packages (apt-get update only when something has to be installed).
-missing=()
-for pkg in python3-aiosmtpd openssl ca-certificates; do
-    dpkg-query -W -f='${Status}' "$pkg" 2>/dev/null | grep -q 'ok installed' || missing+=("$pkg")
-done
-if ((${#missing[@]})); then
-    export DEBIAN_FRONTEND=noninteractive
-    quietly apt-get update -q
-    quietly apt-get install -y -q --no-install-recommends "${missing[@]}"
-fi
-
-# 2. Name resolution (appended, since /etc/hosts may be a bind mount that cannot be replaced).
+# 3. Name resolution (appended, since /etc/hosts may be a bind mount that cannot be replaced).
 if ! awk -v h="$HOST" '$1 !~ /^#/ { for (i = 2; i <= NF; i++) if ($i == h) found = 1 } END { exit !found }' /etc/hosts; then
     echo "127.0.0.1 $HOST" >> /etc/hosts
-fi
-
-# 3. Self-signed certificate, made once, trusted system-wide.
-if [[ ! -s $CERT || ! -s $KEY ]]; then
-    mkdir -p "$CERT_DIR" "$KEY_DIR"
-    chmod 700 "$KEY_DIR"
-    (umask 077 && quietly openssl req -x509 -newkey rsa:2048 -nodes -days 3650 \
-        -subj "/CN=$HOST" -addext "subjectAltName=DNS:$HOST" \
-        -keyout "$KEY" -out "$CERT")
-    chmod 644 "$CERT"
-fi
-if ! openssl verify -CAfile "$BUNDLE" "$CERT" >/dev/null 2>&1; then
-    quietly update-ca-certificates
 fi
 
 # 4. The server, unless one is already listening.
