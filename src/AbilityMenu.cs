@@ -172,22 +172,22 @@ public class AbilityMenu : MonoBehaviour {
 
     public void matterBt()                      //ability activated
     {
-        if (Player.darkmatter >= 10)
+        if (Player.darkmatter >= ABILITYCOST)
         {
-            Player.darkmatter -= 10;
+            Player.darkmatter -= ABILITYCOST;
             Player.ChangeMatter(Controller.s.GetMatterOffer());
             UpdateButtons();
         }
     }
 
 	public void hardCollisionsBtClick(){        //ability activated
-        if (Player.darkmatter >= 10)
+        if (Player.darkmatter >= ABILITYCOST)
         {
-			Player.darkmatter -= 10;
+			Player.darkmatter -= ABILITYCOST;
 			// Buying again while active adds another 10 minutes rather than restarting the timer.
 			doubleProdTimer += ABILITYDURATION;
-            // Refreshes the first 31 building texts so they show the doubled output.
-            for (int i = 0; i < 31; i++)
+            // Refreshes every building's text so it shows the doubled output.
+            for (int i = 0; i < Constants.C.COLLIDER; i++)
             {
                 Controller.buildings[i].updateTxt();
             }
@@ -197,9 +197,9 @@ public class AbilityMenu : MonoBehaviour {
 	}
 
 	public void fasterCollisionsBtClick(){      //ability activated
-        if (Player.darkmatter >= 10)
+        if (Player.darkmatter >= ABILITYCOST)
         {
-			Player.darkmatter -= 10;
+			Player.darkmatter -= ABILITYCOST;
 			doubleSpeedTimer += ABILITYDURATION;
             foreach (Building building in Controller.buildings)
             {
@@ -211,8 +211,8 @@ public class AbilityMenu : MonoBehaviour {
 	}
 
 	public void betterTapsBtClick(){            //ability activated
-		if(Player.darkmatter >= 10){
-			Player.darkmatter -= 10;
+		if(Player.darkmatter >= ABILITYCOST){
+			Player.darkmatter -= ABILITYCOST;
 			doubleTapTimer += ABILITYDURATION;
             TapBuilding.updateTapBuilding();
             UpdateButtons();

@@ -77,7 +77,7 @@ public class Achievement
 		// The id decides which all-time stat feeds the progress value.
 		if (id == 0)
 			progress = Player.tapsAlltime;
-		else if (id >= 1 && id <= 31)
+		else if (id >= 1 && id <= Constants.C.COLLIDER)
 			progress = Controller.buildings[id - 1].ownedAlltime;
 		else if (id == 32)
 			progress = Player.collapsedAlltime;

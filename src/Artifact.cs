@@ -35,7 +35,7 @@ public class Artifact
 		this.effect = 0;
 		this.increase = increase;
 		this.priceIncFac = priceIncFac;
-		// Every artifact starts at a base price of 10 before priceIncFac and the artifacts[10]
+		// Every artifact starts at a base price of 10 before priceIncFac and the Sustain
 		// discount apply.
 		this.origPrice = 10;
 		this.price = origPrice;
@@ -74,9 +74,9 @@ public class Artifact
 		level = load.level;
 		unlocked = load.unlocked;
 		updateCost();
-		// Artifact 7 grows geometrically, multiplying its effect by 1.35 per level above 1; all
+		// Recov grows geometrically, multiplying its effect by 1.35 per level above 1; all
 		// others grow linearly with level.
-		if (id == 7 && level > 0)
+		if (id == Constants.C.A.Recov && level > 0)
 			effect = increase * Mathf.Pow(1.35f, level - 1);
 		else
 			effect = increase * level;
@@ -112,15 +112,15 @@ public class Artifact
 		GO.lvlTxt.text = "Level: " + level;
 		updateCost();
 		GO.costTxt.text = Converter.Convert(price);
-		if (id == 7 && level > 0)
+		if (id == Constants.C.A.Recov && level > 0)
 			effect = increase * Mathf.Pow(1.35f, level - 1);
 		else
 			effect = increase * level;
 		SetInfo();
 		updateMenus();
-		// Artifact 3 changes building speed, so every building's cycle time and text must be
+		// Speed changes the building speed, so every building's cycle time and text must be
 		// rebuilt after it levels.
-		if (id == 3)
+		if (id == Constants.C.A.Speed)
 			foreach (Building b in Controller.buildings)
 			{
 				b.recalcTime();
@@ -130,17 +130,17 @@ public class Artifact
 
 	public void updateArtifactMaxed()
 	{
-		if (id == 15 && level >= 100)
+		if (id == Constants.C.A.Mighty && level >= 100)
 		{
 			GO.buyBt.interactable = false;
 			GO.costTxt.text = "MAX";
 		}
-		if (id == 13)
+		if (id == Constants.C.A.TapCrit)
 		{
 			GO.buyBt.interactable = false;
 			GO.costTxt.text = "MAX";
 		}
-		if (id == 17)
+		if (id == Constants.C.A.Rapid)
 		{
 			GO.buyBt.interactable = false;
 			GO.costTxt.text = "MAX";
@@ -149,10 +149,10 @@ public class Artifact
 
 	public void updateCost()
 	{
-		// Price follows origPrice * priceIncFac^(level-1) divided by the artifacts[10] discount.
+		// Price follows origPrice * priceIncFac^(level-1) divided by the Sustain discount.
 		// At level 1 with a 20% discount this is 10 / 1.2 ≈ 8.33; level 0 gives origPrice /
 		// priceIncFac.
-		price = origPrice * System.Math.Pow(priceIncFac, level - 1) / (1 + Controller.artifacts[10].effect/100f);
+		price = origPrice * System.Math.Pow(priceIncFac, level - 1) / (1 + Controller.artifacts[Constants.C.A.Sustain].effect/100f);
 	}
 
 	public void unlock()
@@ -193,28 +193,28 @@ public class Artifact
 
 	private void updateMenus()
 	{
-		if (id == 0)
+		if (id == Constants.C.A.Tap)
 			TapBuilding.updateTapBuilding();
-		else if (id == 1)
+		else if (id == Constants.C.A.Prod)
 		{
-			for (int i = 0; i < 31; i++)
+			for (int i = 0; i < Constants.C.COLLIDER; i++)
 				Controller.buildings[i].updateTxt();
 		}
-		else if (id == 2)
+		else if (id == Constants.C.A.Cost)
 		{
 			TapBuilding.updateTapBuilding();
-			for (int i = 0; i < 31; i++)
+			for (int i = 0; i < Constants.C.COLLIDER; i++)
 				Controller.buildings[i].updateTxt();
 		}
-		else if (id == 10)
+		else if (id == Constants.C.A.Sustain)
 		{
-			// Artifact 10 discounts every artifact price, so the first 22 artifacts are repriced.
-			for (int i = 0; i < 22; i++)
+			// Sustain discounts every artifact price, so all artifacts are repriced.
+			for (int i = 0; i < Constants.C.DIVINE_POWERS; i++)
 				Controller.artifacts[i].updatePrice();
 		}
 		else
 		{
-			for (int i = 0; i < 31; i++)
+			for (int i = 0; i < Constants.C.COLLIDER; i++)
 			{
 				Controller.buildings[i].recalcTime();
 				Controller.buildings[i].updateTxt();
@@ -238,7 +238,7 @@ public class Artifact
 		else
 			Player.ChangeAntimatter(0.25 * PrestigeMenu.GetArtifactPrice(PrestigeMenu.ownedArtifacts));
 		PrestigeMenu.s.UpdateArtifactInfo();
-		if (id == 10)
+		if (id == Constants.C.A.Sustain)
 			foreach (Artifact a in Controller.artifacts)
 				a.updateCost();
 		foreach (Building b in Controller.buildings)

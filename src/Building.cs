@@ -52,7 +52,7 @@ public class Building
 		// Cost is 50 * (8.7 + 2.4*id)^id. For id 1 that is 50 * 11.1 = 555.
 		origCost = BASECOST * System.Math.Pow(COSTTIER + COSTTIERFAC * id, id);
 		// The base cycle is 2s * 1.55^id, so id 2 takes about 4.8s.
-		cd = 2 * System.Math.Pow(BASETIMETIERBASE, id);
+		cd = BASETIME * System.Math.Pow(BASETIMETIERBASE, id);
 		origCD = cd;
 		curCD = cd;
 	}
@@ -103,10 +103,10 @@ public class Building
 				{
 					if (curCD < 0)
 						curCD = 0;
-					GO.sliderFGTF.sizeDelta = new Vector2((float)(((cd - curCD) / cd) * Constants.C.SLIDERW), 36);
+					GO.sliderFGTF.sizeDelta = new Vector2((float)(((cd - curCD) / cd) * Constants.C.SLIDERW), Constants.C.SLIDERH);
 				}
 				else
-					GO.sliderFGTF.sizeDelta = new Vector2((float)Constants.C.SLIDERW, 36);
+					GO.sliderFGTF.sizeDelta = new Vector2(Constants.C.SLIDERW, Constants.C.SLIDERH);
 			}
 			checkBuyable();
 		}
@@ -140,9 +140,9 @@ public class Building
 		// to avoid flooding the screen.
 		if (cd / mult >= 0.5f)
 		{
-			float x = (UnityEngine.Random.value - 0.5f) * 900;
-			int offset = IngameMenu.tapMaximized ? 430 : 620;
-			int spawnY = IngameMenu.tapMaximized ? 880 : 500;
+			float x = (UnityEngine.Random.value - 0.5f) * Constants.C.XRANGE;
+			int offset = IngameMenu.tapMaximized ? 430 : Constants.C.YPOS;
+			int spawnY = IngameMenu.tapMaximized ? 880 : Constants.C.YRANGE;
 			float y = offset + (UnityEngine.Random.value - 0.5f) * spawnY;
 			CollisionSystem.s.CreateCollider(false, new Vector2(x, y), currProd, isRapid, isMighty, 1);
 		}
@@ -216,7 +216,7 @@ public class Building
 
 	private void testRapid()
 	{
-		if (UnityEngine.Random.Range (0, 100) < (Controller.upgrades[5].effect + Controller.artifacts[17].effect))
+		if (UnityEngine.Random.Range (0, 100) < (Controller.upgrades[Constants.C.U.Rapid].effect + Controller.artifacts[Constants.C.A.Rapid].effect))
 			isRapid = true;
 		else
 			isRapid = false;
@@ -234,7 +234,7 @@ public class Building
 	{
 	    // Each owned unit past the first adds 2.15% compounding, and every upgrade doubles
 	    // production.
-	    return prod * System.Math.Pow(EXPPRODINC,System.Math.Max(0,owned - 1)) * (1 + (Controller.upgrades[0].effect + Controller.artifacts[1].effect) / 100f) * System.Math.Pow(2, upgrades) * AbilityMenu.getProdBoost() * Player.GetAllProdBoni() * (Controller.s.paradoxBuff > 0 ? 2 : 1);
+	    return prod * System.Math.Pow(EXPPRODINC,System.Math.Max(0,owned - 1)) * (1 + (Controller.upgrades[Constants.C.U.Prod].effect + Controller.artifacts[Constants.C.A.Prod].effect) / 100f) * System.Math.Pow(2, upgrades) * AbilityMenu.getProdBoost() * Player.GetAllProdBoni() * (Controller.s.paradoxBuff > 0 ? 2 : 1);
 	}
 
 	public double getProdThisTime()
@@ -248,15 +248,15 @@ public class Building
 	{
 		// Cost grows both linearly (16% per unit) and by 5% compounding. theoOwned prices units
 		// beyond those owned.
-		return origCost * (LINCOSTINC * (owned + theoOwned) + 1) * System.Math.Pow(EXPCOSTINC, (owned + theoOwned)) * (1d / (1d + Controller.artifacts[2].effect/100f)) * (1d / (1d + Controller.upgrades[2].effect/100d));
+		return origCost * (LINCOSTINC * (owned + theoOwned) + 1) * System.Math.Pow(EXPCOSTINC, (owned + theoOwned)) * (1d / (1d + Controller.artifacts[Constants.C.A.Cost].effect/100f)) * (1d / (1d + Controller.upgrades[Constants.C.U.Cost].effect/100d));
 	}
 
 	public void recalcTime()
 	{
 		double oldCD = cd;
-		cd = origCD / (1 + (Controller.upgrades[1].effect + Controller.artifacts[3].effect)/100f) / AbilityMenu.getSpeedBoost();
+		cd = origCD / (1 + (Controller.upgrades[Constants.C.U.Speed].effect + Controller.artifacts[Constants.C.A.Speed].effect)/100f) / AbilityMenu.getSpeedBoost();
 		if (isRapid)
-			cd = cd / (2 + (Controller.upgrades[8].effect + Controller.artifacts[18].effect) / 100f);
+			cd = cd / (2 + (Controller.upgrades[Constants.C.U.RapidDmg].effect + Controller.artifacts[Constants.C.A.RapidDmg].effect) / 100f);
 		// The remaining time is scaled in proportion so the bar keeps its progress when cd
 		// changes. This divides by the old cd, so cd must not be 0.
 		curCD *= cd / oldCD;
@@ -329,7 +329,7 @@ public class Building
             GO.cost.transform.Find("Foreground").GetComponent<Image>().color = Constants.C.myOrange;
         else
             GO.cost.transform.Find("Foreground").GetComponent<Image>().color = Color.white;
-        GO.lvlSlider.transform.Find("Foreground").GetComponent<RectTransform>().sizeDelta = new Vector2((owned - Controller.findExistingGoal(owned)) / (float)(Controller.findNextGoal(owned) - Controller.findExistingGoal(owned)) * 230, 70);
+        GO.lvlSlider.transform.Find("Foreground").GetComponent<RectTransform>().sizeDelta = new Vector2((owned - Controller.findExistingGoal(owned)) / (float)(Controller.findNextGoal(owned) - Controller.findExistingGoal(owned)) * Constants.C.LVLSLIDERW, Constants.C.LVLSLIDERH);
 		GO.lvlSliderTxt.text = "Upgrade\n" + owned + "/" + Controller.findNextGoal(owned);
 		SetColors ();
 	}
@@ -378,12 +378,12 @@ public class Building
 			if (Player.matter >= p)
 			{
 				Player.matter -= p;
-				// The artifacts[19] chance refunds the unit's cost, making that purchase free.
-				if (UnityEngine.Random.Range(0, 100) < Controller.artifacts[19].effect)
+				// The Gift chance refunds the unit's cost, making that purchase free.
+				if (UnityEngine.Random.Range(0, 100) < Controller.artifacts[Constants.C.A.Gift].effect)
 					Player.matter += p;
 				upgradePoints = increaseOwned(upgradePoints);
-				// The artifacts[5] chance grants an extra unit for the same purchase.
-				if (UnityEngine.Random.Range(0, 100) < Controller.artifacts[5].effect)
+				// The Dual chance grants an extra unit for the same purchase.
+				if (UnityEngine.Random.Range(0, 100) < Controller.artifacts[Constants.C.A.Dual].effect)
 					upgradePoints = increaseOwned(upgradePoints);
 			}
 			else
@@ -395,8 +395,8 @@ public class Building
 		if (i > Controller.highestBought && owned > 0)
 		{
 			Controller.highestBought = i;
-			// 31 buildings exist, so the next one is revealed only if it exists.
-			if (31 > i + 1)
+			// The next building is revealed only if it exists.
+			if (Constants.C.COLLIDER > i + 1)
 			{
 				IngameMenu.s.currentCreation.sprite = Controller.s.colliderSprites[Controller.highestBought + 1];
 				Controller.buildings[i + 1].GO.gameObject.SetActive(true);

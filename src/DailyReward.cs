@@ -90,7 +90,7 @@ public class DailyReward : MonoBehaviour
         else
         {
             claimBt.interactable = false;
-            dailyRewardBt.GetComponent<Image>().color = new Color(1, 1, 1, 0.5f);
+            dailyRewardBt.GetComponent<Image>().color = Constants.C.myDisabledButton;
             dailyRewardBt.GetComponent<Animator>().SetBool("available", false);
         }
     }

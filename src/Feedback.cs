@@ -38,7 +38,7 @@ public class Feedback : MonoBehaviour
     {
         if(!VersionCheck.newest)
         {
-            Application.OpenURL("market://details?id=com.branevan.idleuniverse");
+            Application.OpenURL(Constants.C.GoogleURL);
             return;
         }
         string input = inputTxt.text;

@@ -127,8 +127,8 @@ public class IdleReward : MonoBehaviour
 
     public void ShowIdleRewardMenu()
     {
-        // Caps offline time at 8 hours plus the bonus from artifact 11, in seconds.
-        away = Math.Min(away, (8  + (int)Controller.artifacts[11].effect) * 60 * 60);
+        // Caps offline time at 8 hours plus the Eternity bonus, in seconds.
+        away = Math.Min(away, (8  + (int)Controller.artifacts[Constants.C.A.Eternity].effect) * 60 * 60);
         idleReward();
         animator.SetBool("active", true);
     }
@@ -150,8 +150,8 @@ public class IdleReward : MonoBehaviour
     {
         animator.SetBool("active", false);
         Player.timewarpAlltime += away / 3600d;
-        // A base 25 % of the away time is granted, plus artifact 4's effect as a percent.
-        float timewarpRatio = (float)(0.25 + Controller.artifacts[4].effect / 100f);
+        // A base 25 % of the away time is granted, plus the Idle artifact's effect as a percent.
+        float timewarpRatio = (float)(Constants.C.IDLEEFFECTIVITY + Controller.artifacts[Constants.C.A.Idle].effect / 100f);
         warpTime = away * timewarpRatio;
         SetWarpValues();
         warpedTime = 0;
@@ -181,9 +181,9 @@ public class IdleReward : MonoBehaviour
         param.SetParameterValue("h", "" + hours);
         param.SetParameterValue("m", "" + minutes);
         param.SetParameterValue("s", "" + seconds);
-        idleRewardPanel.transform.Find("Slider").GetComponent<Slider>().value = (float)(0.25 + Controller.artifacts[4].effect / 100f);
-        idleRewardPanel.transform.Find("Slider").GetComponentInChildren<Text>().text =  25d + (float)Controller.artifacts[4].effect + "%";
-        idleRewardPanel.transform.Find("Duration").GetComponent<Text>().text =   (8d + Controller.artifacts[11].effect) + " " + Constants.C.GetString("Hours");
+        idleRewardPanel.transform.Find("Slider").GetComponent<Slider>().value = (float)(Constants.C.IDLEEFFECTIVITY + Controller.artifacts[Constants.C.A.Idle].effect / 100f);
+        idleRewardPanel.transform.Find("Slider").GetComponentInChildren<Text>().text =  25d + (float)Controller.artifacts[Constants.C.A.Idle].effect + "%";
+        idleRewardPanel.transform.Find("Duration").GetComponent<Text>().text =   (8d + Controller.artifacts[Constants.C.A.Eternity].effect) + " " + Constants.C.GetString("Hours");
     }
 
     void OnApplicationFocus(bool hasFocus)
@@ -224,7 +224,7 @@ public class IdleReward : MonoBehaviour
         // Reminders are planned only as the app goes to the background, not when it resumes.
         if (pauseStatus && PlayerPrefs.GetInt("push") == 1)
         {
-            double t = 8d + Controller.artifacts[11].effect;
+            double t = 8d + Controller.artifacts[Constants.C.A.Eternity].effect;
             NotificationManager.SendWithAppIcon(TimeSpan.FromHours(t),
                 "Idle Universe",
                 Constants.C.GetString("Notification"),

@@ -181,8 +181,8 @@ public class IngameMenu : MonoBehaviour {
 	public IEnumerator AutoTap() {
 		while (true) {
 			// Random point across 900 wide and 500 high, centred at a height of 620.
-			float x = (Random.value - 0.5f) * 900;
-			float y = 620 + (Random.value - 0.5f) * 500;
+			float x = (Random.value - 0.5f) * Constants.C.XRANGE;
+			float y = Constants.C.YPOS + (Random.value - 0.5f) * Constants.C.YRANGE;
 			Vector2 pos = new Vector2(x, y);
 			double worth = Tap(true);
 			// Over the collider limit, the tap's worth is paid out directly instead of spawning
@@ -204,7 +204,7 @@ public class IngameMenu : MonoBehaviour {
 		}
 
 		double tapKlickgain = TapBuilding.getProd();
-		tapSliderFG.GetComponent<RectTransform>().sizeDelta = new Vector2(Constants.C.SLIDERW, 36);
+		tapSliderFG.GetComponent<RectTransform>().sizeDelta = new Vector2(Constants.C.SLIDERW, Constants.C.SLIDERH);
 		lastTapTicks = 0;
 
 		//Crit?
@@ -221,7 +221,7 @@ public class IngameMenu : MonoBehaviour {
 		}
 		tapProdLb.GetComponent<Text>().text = Constants.C.GetString("ColliderProd") + ": " + Converter.Convert(tapKlickgain);
 		//Rare DarkMatter gain
-		if (Random.Range(0, (int)(3600 / (1 + Controller.artifacts[12].effect / 100))) == 0) {
+		if (Random.Range(0, (int)(3600 / (1 + Controller.artifacts[Constants.C.A.Luck].effect / 100))) == 0) {
 			Player.ChangeDarkMatter(1);
 		}
 		// Counts toward the current tick's slot of the rolling tap income.
@@ -231,10 +231,10 @@ public class IngameMenu : MonoBehaviour {
 	
 	public void changeUpgradePoints(int add) {
 		if (add > 0) {
-			// Each gained point may, by the percent chance of artifact 8, give one extra; the loop
+			// Each gained point may, by the Improv percent chance, give one extra; the loop
 			// counts the original amount only, so extras do not chain.
 			for (int i = add; i > 0; --i) {
-				if (Controller.artifacts[8].effect > Random.Range(0, 100)) {
+				if (Controller.artifacts[Constants.C.A.Improv].effect > Random.Range(0, 100)) {
 					++ add;
 				}
 			}
@@ -361,14 +361,14 @@ public class IngameMenu : MonoBehaviour {
 		if (buyOption == Constants.C.BuyOption.One) {
 			buyOption = Constants.C.BuyOption.Ten;
 			BuyOptionBt.GetComponentInChildren<Text>().text = "X10";
-			for (int i = 0; i < 31; ++i) {
+			for (int i = 0; i < Constants.C.COLLIDER; ++i) {
 				Controller.s.buildingGOs[i].GetComponent<BuildingGO>().costInfo.text = Constants.C.GetString("Buy") + " 10";
 			}
 			TapBuilding.s.buyInfoLb.text = Constants.C.GetString("Buy") + " 10";
 		} else if (buyOption == Constants.C.BuyOption.Ten) {
 			buyOption = Constants.C.BuyOption.Hundred;
 			BuyOptionBt.GetComponentInChildren<Text>().text = "X100";
-			for (int i = 0; i < 31; ++i) {
+			for (int i = 0; i < Constants.C.COLLIDER; ++i) {
 				Controller.s.buildingGOs[i].GetComponent<BuildingGO>().costInfo.text = Constants.C.GetString("Buy") + " 100";
 			}
 			TapBuilding.s.buyInfoLb.text = Constants.C.GetString("Buy") + " 100";
@@ -378,13 +378,13 @@ public class IngameMenu : MonoBehaviour {
 		} else {
 			buyOption = Constants.C.BuyOption.One;
 			BuyOptionBt.GetComponentInChildren<Text>().text = "X1";
-			for (int i = 0; i < 31; ++i) {
+			for (int i = 0; i < Constants.C.COLLIDER; ++i) {
 				Controller.s.buildingGOs[i].GetComponent<BuildingGO>().costInfo.text = Constants.C.GetString("Buy");
 			}
 			TapBuilding.s.buyInfoLb.text = Constants.C.GetString("Buy");
 		}
 		
-		for (int i = 0; i < 31; ++i) {
+		for (int i = 0; i < Constants.C.COLLIDER; ++i) {
 			Controller.buildings[i].updateTxt();
 		}
 		TapBuilding.updateTapBuilding();
@@ -457,9 +457,9 @@ public class IngameMenu : MonoBehaviour {
 			
 			Controller.upgrades[u].GO.GetComponent<Animator>().SetTrigger("Flash");
 			//check if need to recalc stuff due to upgrades
-			if (u == 0 || u == 2) {
+			if (u == Constants.C.U.Prod || u == Constants.C.U.Cost) {
 				TapBuilding.updateTapBuilding();
-			} else if (u == 1) {
+			} else if (u == Constants.C.U.Speed) {
 				foreach (Building b in Controller.buildings) {
 					b.recalcTime();
 				}

@@ -33,17 +33,17 @@ public class MyStats : MonoBehaviour
 		antimatterAlltimeVal.text = Converter.Convert(Player.antimatterAlltime);
     // This figure is the summed bonus percent times the other production bonuses, not the full
     // multiplier used in getProd.
-    totalProdVal.text = Converter.Convert((Controller.upgrades[0].effect + Controller.artifacts[1].effect) * Player.GetAllProdBoni()) + "%";
-    totalSpeedVal.text = Converter.Convert(Controller.upgrades[1].effect + Controller.artifacts[3].effect) + "%";
-    totalCostVal.text = Converter.Convert(Controller.upgrades[2].effect + Controller.artifacts[2].effect) + "%";
+    totalProdVal.text = Converter.Convert((Controller.upgrades[Constants.C.U.Prod].effect + Controller.artifacts[Constants.C.A.Prod].effect) * Player.GetAllProdBoni()) + "%";
+    totalSpeedVal.text = Converter.Convert(Controller.upgrades[Constants.C.U.Speed].effect + Controller.artifacts[Constants.C.A.Speed].effect) + "%";
+    totalCostVal.text = Converter.Convert(Controller.upgrades[Constants.C.U.Cost].effect + Controller.artifacts[Constants.C.A.Cost].effect) + "%";
     tapsAlltimeVal.text = Converter.Convert(Player.tapsAlltime);
     tapCritVal.text = Converter.Convert(Controller.s.GetTapCritChance()) + "%";
     // A boosted tap pays the base 2x plus bonus damage, shown as a total such as 200% + bonus.
     tapCritProdVal.text = Converter.Convert(Controller.s.GetTapCritDmg() + 200) + "%";
     colCritVal.text = Converter.Convert(Controller.s.GetMightyChance()) + "%";
     colCritProdVal.text = Converter.Convert(Controller.s.GetMightyDmg() + 200) + "%";
-    timeCritVal.text = Converter.Convert(Controller.artifacts[17].effect + Controller.upgrades[5].effect) + "%";
-    timeCritProdVal.text = Converter.Convert(Controller.artifacts[18].effect + Controller.upgrades[8].effect + 200) + "%";
+    timeCritVal.text = Converter.Convert(Controller.artifacts[Constants.C.A.Rapid].effect + Controller.upgrades[Constants.C.U.Rapid].effect) + "%";
+    timeCritProdVal.text = Converter.Convert(Controller.artifacts[Constants.C.A.RapidDmg].effect + Controller.upgrades[Constants.C.U.RapidDmg].effect + 200) + "%";
 }
 
 	public void statsBt()

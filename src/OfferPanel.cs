@@ -169,7 +169,7 @@ public class OfferPanel : MonoBehaviour
             {
                 //open PlayStore page
                 Controller.rated = true;
-                Application.OpenURL("market://details?id=com.branevan.idleuniverse");
+                Application.OpenURL(Constants.C.GoogleURL);
             }
             else if (PlayAd.offer == Constants.C.Offer.GPG)
             {

@@ -87,9 +87,8 @@ public class PlayAd : MonoBehaviour
             // Repeated ads stack, because each adds 45000 to whatever time remains.
             AbilityMenu.doubleSpeedTimer += 45000;
             Toast.s.CreateToast(Constants.C.GetString("DoubleSpeedBuff"), 3.0f);
-            // Refreshes the first 31 building labels so the shown rates include the buff;
-            // Controller.buildings must hold at least 31 entries.
-            for (int i = 0; i < 31; i++)
+            // Refreshes every building label so the shown rates include the buff.
+            for (int i = 0; i < Constants.C.COLLIDER; i++)
             {
                 Controller.buildings[i].updateTxt();
             }
@@ -98,7 +97,7 @@ public class PlayAd : MonoBehaviour
         {
             AbilityMenu.doubleProdTimer += 45000;
             Toast.s.CreateToast(Constants.C.GetString("DoubleProdBuff"), 3.0f);
-            for (int i = 0; i < 31; i++)
+            for (int i = 0; i < Constants.C.COLLIDER; i++)
             {
                 Controller.buildings[i].updateTxt();
             }

@@ -49,7 +49,7 @@ public class PrestigeMenu : MonoBehaviour
 	{
 		CheckUpgradable();
 		// The decide button stays locked until all 22 artifacts are owned.
-		if (ownedArtifacts < 22)
+		if (ownedArtifacts < Constants.C.DIVINE_POWERS)
 		{
 			decideBt.GetComponent<Button>().interactable = false;
 		}
@@ -61,7 +61,7 @@ public class PrestigeMenu : MonoBehaviour
 		implodeCD -= Time.deltaTime;
 		if (MenuControl.s.curState == Constants.C.MenuStates.Prestige)
 		{
-			for (int i = 0; i < 22; i++)
+			for (int i = 0; i < Constants.C.DIVINE_POWERS; i++)
 				if (Controller.artifacts[i].level > 0)
 					Controller.artifacts[i].tick();
 			// Gain is (matter/1e7)^0.4, so 1e7 matter gives 1 and 1e12 matter gives 100. Implosion
@@ -94,7 +94,7 @@ public class PrestigeMenu : MonoBehaviour
 		}
 	}
 	public void CheckUpgradable() {
-		for (int i = 0; i < 22; i++) {
+		for (int i = 0; i < Constants.C.DIVINE_POWERS; i++) {
 			Controller.artifacts[i].GO.buyBt.interactable = Player.antimatter >= Controller.artifacts[i].price;		
 		}
 	}
@@ -102,15 +102,15 @@ public class PrestigeMenu : MonoBehaviour
 	{
 		// Uses the gain from the last frame, so it depends on Update having run on this screen.
 		double gain = theoGet;
-		// Artifact 6 is a percent bonus: an effect of 50 multiplies the gain by 1.5.
-		gain *= (1 + Controller.artifacts[6].effect / 100);
+		// Anti is a percent bonus: an effect of 50 multiplies the gain by 1.5.
+		gain *= (1 + Controller.artifacts[Constants.C.A.Anti].effect / 100);
 		if (doubled)
 			gain *= (2 + Player.doubleAntimatter);
 		else
 			gain *= Player.doubleAntimatter + 1;
 		Player.ChangeAntimatter(gain);
-		Controller.s.chronoBuff = (int)Controller.artifacts[20].effect;
-		Controller.s.paradoxBuff = (int)Controller.artifacts[21].effect;
+		Controller.s.chronoBuff = (int)Controller.artifacts[Constants.C.A.Chrono].effect;
+		Controller.s.paradoxBuff = (int)Controller.artifacts[Constants.C.A.Paradox].effect;
 		Player.collapsedAlltime++;
 		// After an implosion, the next free one is an hour (3600 s) away.
 		implodeCD = 3600;
@@ -128,10 +128,10 @@ public class PrestigeMenu : MonoBehaviour
 			if (g.name != "CurrentCreation")
 				Destroy(g.gameObject);
 		}
-		Player.matter = Controller.artifacts[7].effect;
+		Player.matter = Controller.artifacts[Constants.C.A.Recov].effect;
 		Controller.highestBought = -1;
-		// Covers the 31 buildings; achievement ids 1 to 31 read from the same array.
-		for (int i = 0; i < 31; i++)
+		// Covers all buildings; the building achievements read from the same array.
+		for (int i = 0; i < Constants.C.COLLIDER; i++)
 		{
 			Controller.buildings[i].init(i);
 			Controller.buildings[i].recalcTime();
@@ -142,9 +142,9 @@ public class PrestigeMenu : MonoBehaviour
 		TapBuilding.owned = 1;
 		TapBuilding.tapUpgrades = 0;
 		TapBuilding.updateTapBuilding();
-		for (int i = 0; i < 9; i++)
+		for (int i = 0; i < Constants.C.UPGRADES; i++)
 			Controller.upgrades[i].reset();
-		Player.upgradePoints = (int)Controller.artifacts[9].effect;
+		Player.upgradePoints = (int)Controller.artifacts[Constants.C.A.Preserv].effect;
 		upgradePoints.text = "Upgrades: " + Player.upgradePoints;
 		IngameMenu.s.SetUpgradeBtInfo();
 		IngameMenu.s.resetChoiceTxts();
@@ -161,7 +161,7 @@ public class PrestigeMenu : MonoBehaviour
 		// still locked, or this loops forever.
 		while (!unlocked)
 		{
-			int rand = UnityEngine.Random.Range(0, 22);
+			int rand = UnityEngine.Random.Range(0, Constants.C.DIVINE_POWERS);
 			if (!Controller.artifacts[rand].unlocked)
 			{
 				Controller.artifacts[rand].unlock();
@@ -185,7 +185,7 @@ public class PrestigeMenu : MonoBehaviour
 	}
 	public void checkArtifacts()
 	{
-		if (ownedArtifacts == 22)
+		if (ownedArtifacts == Constants.C.DIVINE_POWERS)
 			buyArtifactBt.interactable = false;
 		else
 			buyArtifactBt.interactable = Player.antimatter >= GetArtifactPrice(ownedArtifacts);
@@ -194,15 +194,15 @@ public class PrestigeMenu : MonoBehaviour
 	{
 		// Each artifact costs 10.275 times the last one: 1000, then about 10275, then about
 		// 105,576.
-		return 1000d * System.Math.Pow(10.275, owned);
+		return ARTIFACTBASECOST * System.Math.Pow(Constants.C.NEWARTIFACTCOSTINC, owned);
 	}
 	public void UpdateArtifactInfo()
 	{
-		if (ownedArtifacts == 22)
+		if (ownedArtifacts == Constants.C.DIVINE_POWERS)
 			artifactPrice.GetComponent<Text>().text = Constants.C.GetString("AllUnlocked");
 		else
 			artifactPrice.GetComponent<Text>().text = Converter.Convert(GetArtifactPrice(ownedArtifacts));
-		artifactCountTxt.GetComponent<LocalizationParamsManager>().SetParameterValue("count", ownedArtifacts + "/" + 22, true);
+		artifactCountTxt.GetComponent<LocalizationParamsManager>().SetParameterValue("count", ownedArtifacts + "/" + Constants.C.DIVINE_POWERS, true);
 	}
 	public void prestigeNowBt()
 	{
@@ -219,7 +219,7 @@ public class PrestigeMenu : MonoBehaviour
 		ownedArtifacts++;
 		UpdateArtifactInfo();
 		generateArtifact();
-		if (ownedArtifacts == 22)
+		if (ownedArtifacts == Constants.C.DIVINE_POWERS)
 			decideBt.GetComponent<Button>().interactable = true;
 		SaveLoad.LocalSave();
 		GoogleAds.s.TryToShowInterstitial(false);

@@ -233,10 +233,10 @@ public class Save5
     {
         //update all UI components which are NOT handled by prestige/unlockart ecetera
         IngameMenu.s.upgradePointsLb.text = "Upgrades: " + Player.upgradePoints;
-        // The owned count is recomputed from the unlocked flags of the first 22 artifacts rather
+        // The owned count is recomputed from the unlocked flags of the artifacts rather
         // than saved.
         PrestigeMenu.ownedArtifacts = 0;
-        for (int i = 0; i < 22; i++)
+        for (int i = 0; i < Constants.C.DIVINE_POWERS; i++)
         {
             if (Controller.artifacts[i].unlocked)
             {

@@ -34,7 +34,7 @@ public class TapBuilding : MonoBehaviour {
     public static double getProd(){
         // Every owned Tap after the first adds 2.8% to production, and every tap upgrade doubles
         // it. The paradox buff doubles it again.
-        return Math.Pow(1.028, owned - 1) * (1 + (Controller.upgrades[0].effect + Controller.artifacts[0].effect) / 100) * Math.Pow(2, tapUpgrades) * AbilityMenu.getTapBoost() * Player.GetAllProdBoni() * (Controller.s.paradoxBuff > 0 ? 2 : 1);
+        return Math.Pow(Constants.C.TAPPRODINCFAC, owned - 1) * (1 + (Controller.upgrades[Constants.C.U.Prod].effect + Controller.artifacts[Constants.C.A.Tap].effect) / 100) * Math.Pow(2, tapUpgrades) * AbilityMenu.getTapBoost() * Player.GetAllProdBoni() * (Controller.s.paradoxBuff > 0 ? 2 : 1);
     }
 
     //Get the cost for one player. The int theoOwned have a value e.g. 1, when the cost for the second Tap should be calculated
@@ -45,10 +45,10 @@ public class TapBuilding : MonoBehaviour {
         // Example: with owned = 1 and no discounts, getCost(0) = 10 * 1.0 * 1 = 10 and getCost(1)
         // = 10 * 1.3 * 1.045 ≈ 13.59. The artifact and upgrade effects divide the cost.
         double cost = origTapCost *
-            (0.3 * (owned + theoOwned) + 1 - 0.3) *
-            Math.Pow(1.045, (owned + theoOwned) - 1) *
-            (1 / (1 + Controller.artifacts[2].effect / 100)) *
-            (1 / (1 + Controller.upgrades[2].effect / 100));
+            (Constants.C.TAPCOSTLININCFAC * (owned + theoOwned) + 1 - Constants.C.TAPCOSTLININCFAC) *
+            Math.Pow(Constants.C.TAPCOSTINCFAC, (owned + theoOwned) - 1) *
+            (1 / (1 + Controller.artifacts[Constants.C.A.Cost].effect / 100)) *
+            (1 / (1 + Controller.upgrades[Constants.C.U.Cost].effect / 100));
 
         return cost;
     }
@@ -87,7 +87,7 @@ public class TapBuilding : MonoBehaviour {
                 Player.matter -= cost;
                 ups = increaseOwned(ups);
                 //Maybe a double instance effect proc? Well think so!
-                if(UnityEngine.Random.Range(0, 100) < Controller.artifacts[5].effect){
+                if(UnityEngine.Random.Range(0, 100) < Controller.artifacts[Constants.C.A.Dual].effect){
                     ups = increaseOwned(ups);
                 }
             } else {
@@ -163,7 +163,7 @@ public class TapBuilding : MonoBehaviour {
         }
 
         //Get nicely shown level-progressbar, a part is in the ingameMenu script
-        s.TF.Find("LvlSlider").transform.Find("Foreground").GetComponent<RectTransform>().sizeDelta = new Vector2((float)(owned - Controller.findExistingGoal(owned)) / (float)(Controller.findNextGoal(owned) - Controller.findExistingGoal(owned)) * 230, 70);
+        s.TF.Find("LvlSlider").transform.Find("Foreground").GetComponent<RectTransform>().sizeDelta = new Vector2((float)(owned - Controller.findExistingGoal(owned)) / (Controller.findNextGoal(owned) - Controller.findExistingGoal(owned)) * Constants.C.LVLSLIDERW, Constants.C.LVLSLIDERH);
 		s.TF.Find("LvlSlider").GetComponentInChildren<Text>().text = "Upgrade\n" + owned + "/" + Controller.findNextGoal(owned);
     }
 

@@ -7,7 +7,7 @@ public class UpdateMenu : MonoBehaviour
     public void DownloatBt()
     {
         // The app quits right after opening the store page, so the update can be installed.
-        Application.OpenURL("market://details?id=com.branevan.idleuniverse");
+        Application.OpenURL(Constants.C.GoogleURL);
         Application.Quit();
     }
 }

@@ -14,7 +14,7 @@ public class Upgrade
   public GameObject GO;
 	[System.Xml.Serialization.XmlIgnore]
 	private Text txt, lvl, value;
-	private int i;
+	private int index;
 
   public Upgrade(){}
 
@@ -30,7 +30,7 @@ public class Upgrade
 
   public void build(int i)
   {
-		this.i = i;
+		this.index = i;
     // The child order matters: children 1, 2 and 3 must be the name, level and value texts.
     txt = GO.transform.GetChild(1).GetComponent<Text>();
     lvl = GO.transform.GetChild(2).GetComponent<Text>();
@@ -72,8 +72,8 @@ public class Upgrade
 	{
 		txt.text = listTxt;
 		lvl.text = "Lvl. " + level;
-		// Slot 2 shows its value as a total starting from 100%; the others show only the bonus.
-		if (i == 2)
+		// The Cost upgrade shows a total starting from 100%; the others show only the bonus.
+		if (index == Constants.C.U.Cost)
 			value.text = (100 + effect) + "%";
 		else
 			value.text = effect + "%";

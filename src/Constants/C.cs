@@ -41,7 +41,7 @@ namespace Constants
 			#endregion
 		}
 
-		public const double TAPCOSTINFAC		= 1.045;
+		public const double TAPCOSTINCFAC		= 1.045;
 		public const double TAPCOSTLININCFAC	= 0.3;
 		public const double TAPPRODINCFAC		= 1.028;
 
