@@ -121,8 +121,8 @@ public class AbilityMenu : MonoBehaviour {
     {
         darkmatterLb.GetComponent<Text>().text = Converter.Convert(Player.darkmatter);
         // Each auto-tap or multi-tap costs 200 times the next level, e.g. the third costs 600.
-        autoTap.GetComponent<Button>().interactable = Player.darkmatter >= (autotapping + 1) * AUTOTAPCOST ? true : false;
-        multiTap.GetComponent<Button>().interactable = Player.darkmatter >= (multitapping + 1) * AUTOTAPCOST ? true : false;
+        autoTap.GetComponent<Button>().interactable = Player.darkmatter >= (autotapping + 1) * AUTOTAPCOST;
+        multiTap.GetComponent<Button>().interactable = Player.darkmatter >= (multitapping + 1) * AUTOTAPCOST;
         matter.GetComponentInChildren<LocalizationParamsManager>().SetParameterValue("MATTER", Converter.Convert(Controller.s.GetMatterOffer()));
         harderColTime.text =  getTime(doubleProdTimer);
         fasterColTime.text = getTime(doubleSpeedTimer);
@@ -131,10 +131,10 @@ public class AbilityMenu : MonoBehaviour {
 
     public void UpdateButtons()                 //update game currency and button interactivity
     {
-        matter.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST?true:false;
-        harderCollision.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST?true:false;
-        fasterCollision.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST?true:false;
-        betterTap.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST?true:false;
+        matter.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST;
+        harderCollision.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST;
+        fasterCollision.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST;
+        betterTap.GetComponent<Button>().interactable = Player.darkmatter >= ABILITYCOST;
         UpdateOnMenuChange();
     }
 

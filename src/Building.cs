@@ -47,7 +47,7 @@ public class Building
 		upgrades = 0;
 		// Base production is (8.25 + 1.3*id)^id. For id 2 that is 10.85^2 ≈ 117.7, and id 0 gives
 		// 1.
-		prod = System.Math.Pow(PRODTIER+PRODTIERFAC*(float)id, id);
+		prod = System.Math.Pow(PRODTIER+PRODTIERFAC*id, id);
 		origProd = prod;
 		// Cost is 50 * (8.7 + 2.4*id)^id. For id 1 that is 50 * 11.1 = 555.
 		origCost = BASECOST * System.Math.Pow(COSTTIER + COSTTIERFAC * id, id);

@@ -13,8 +13,7 @@ public class ExceptionHandler : MonoBehaviour
     {
         if (sendingLimit > 0)
         {
-            string msg = string.Empty;
-            msg = "Condition:\n" + condition + "\n\nStackTrace:\n" + stackTrace;
+            string msg = "Condition:\n" + condition + "\n\nStackTrace:\n" + stackTrace;
             if (type == LogType.Exception)
             {
                 Mail.mail("Exception", msg);

@@ -23,7 +23,7 @@ public class HomeMenu : MonoBehaviour {
 
 
 	public void Awake() {
-		versionTxt.text = "Ver. " + Application.version + string.Empty;
+		versionTxt.text = "Ver. " + Application.version;
 
 		//Notifications
 		if (!PlayerPrefs.HasKey("push")) {

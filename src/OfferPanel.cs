@@ -188,8 +188,7 @@ public class OfferPanel : MonoBehaviour
             {
                 // Loading from the cloud needs a Play Games sign-in; without it the login offer is
                 // shown instead.
-                bool auth = PlayGamesPlatform.Instance.IsAuthenticated();
-                if (auth)
+                if (PlayGamesPlatform.Instance.IsAuthenticated())
                 {
                     StartCoroutine(Database.s.Load());
                 }

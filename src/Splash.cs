@@ -14,7 +14,7 @@ public class Splash : MonoBehaviour {
     public Text versionTxt;
 
     private void Awake() {
-        versionTxt.text = "Ver. " + Application.version + "";
+        versionTxt.text = "Ver. " + Application.version;
         StartCoroutine("Countdown");
     }
 
