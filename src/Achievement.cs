@@ -34,10 +34,10 @@ public class Achievement
 	public Achievement()
 	{ }
 
-	public Achievement(int id, string n, List<double> required, List<int> reward)
+	public Achievement(int id, string name, List<double> required, List<int> reward)
 	{
 		this.id = id;
-		this.name = n;
+		this.name = name;
 		this.required = required;
 		this.reward = reward;
 	}

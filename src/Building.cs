@@ -115,9 +115,9 @@ public class Building
 	{
 		if (Controller.timer % 2 == 0)
 		{
-			double tC = calcCost();
-			GO.cost.transform.GetComponentInChildren<Text>().text = Converter.Convert(tC);
-			if (Player.matter >= tC)
+			double cost = calcCost();
+			GO.cost.transform.GetComponentInChildren<Text>().text = Converter.Convert(cost);
+			if (Player.matter >= cost)
 				GO.GetComponentInChildren<Button>().interactable = true;
 			else
 				GO.GetComponentInChildren<Button>().interactable = false;
@@ -341,18 +341,18 @@ public class Building
 
 	private string getTime(double secs)
 	{
-		int dSecs = (int)secs / 86400;
-		int hSecs = ((int)secs - (86400 * dSecs)) / 3600;
-		int mSecs = ((int)secs - (86400 * dSecs) - (3600 * hSecs)) / 60;
-		double sSecs = System.Math.Round((secs - (86400 * dSecs) - (3600 * hSecs) - (60 * mSecs))*100f)/100f;
+		int days = (int)secs / 86400;
+		int hours = ((int)secs - (86400 * days)) / 3600;
+		int minutes = ((int)secs - (86400 * days) - (3600 * hours)) / 60;
+		double seconds = System.Math.Round((secs - (86400 * days) - (3600 * hours) - (60 * minutes))*100f)/100f;
 		string s = string.Empty;
-		if (dSecs > 0)
-			s += dSecs + "d ";
-		if (hSecs > 0)
-			s += hSecs + "h ";
-		if (mSecs > 0)
-			s += mSecs + "m ";
-		s += sSecs + "s";
+		if (days > 0)
+			s += days + "d ";
+		if (hours > 0)
+			s += hours + "h ";
+		if (minutes > 0)
+			s += minutes + "m ";
+		s += seconds + "s";
 		return s;
 	}
 

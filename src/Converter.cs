@@ -14,18 +14,18 @@ public class Converter : MonoBehaviour
     private void Awake()
     {
         // Initializing from "aa" to "zz"
-        int tmp1 = 0;
-        int tmp2 = 0;
+        int firstIndex = 0;
+        int secondIndex = 0;
 
         for (char c1 = 'a'; c1 <= 'z'; c1++)
         {
             for (char c2 = 'a'; c2 <= 'z'; c2++)
             {
-                suffixes[(26 * tmp1) + tmp2] = c1.ToString() + c2.ToString();
-                tmp2++;
+                suffixes[(26 * firstIndex) + secondIndex] = c1.ToString() + c2.ToString();
+                secondIndex++;
             }
-            tmp1++;
-            tmp2 = 0;
+            firstIndex++;
+            secondIndex = 0;
         }
 
         //Initialize notation

@@ -163,11 +163,11 @@ public class Database: MonoBehaviour
                     bool found = false;
                     for (int i = 0; i < 10; i++)
                     {
-                        var tmp = splitted[i + 1].Split(';');
-                        LeaderboardPanel.s.nameTxts[i].text = tmp[0];
-                        LeaderboardPanel.s.scoreTxts[i].text = tmp[1];
+                        var splittedInfos = splitted[i + 1].Split(';');
+                        LeaderboardPanel.s.nameTxts[i].text = splittedInfos[0];
+                        LeaderboardPanel.s.scoreTxts[i].text = splittedInfos[1];
                         LeaderboardPanel.s.rankTxts[i].text = (rank + i).ToString();
-                        if (tmp[0].Equals(Player.name))
+                        if (splittedInfos[0].Equals(Player.name))
                         {
                             found = true;
                         }

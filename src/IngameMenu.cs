@@ -203,14 +203,14 @@ public class IngameMenu : MonoBehaviour {
 			Player.tapsAlltime += 1;
 		}
 
-		double tapKlickgain = TapBuilding.getProd();
+		double tapClickGain = TapBuilding.getProd();
 		tapSliderFG.GetComponent<RectTransform>().sizeDelta = new Vector2(Constants.C.SLIDERW, Constants.C.SLIDERH);
 		lastTapTicks = 0;
 
 		//Crit?
 		if (Random.Range(0, 100) < Controller.s.GetTapCritChance()) {
 			didCrit = true;
-			tapKlickgain *= 2 + Controller.s.GetTapCritDmg() / 100;
+			tapClickGain *= 2 + Controller.s.GetTapCritDmg() / 100;
 			tapSliderFG.GetComponent<Image>().color = new Color(0, 0.5f, 1f);
 			tapProdLb.GetComponent<Text>().color = new Color(0, 0.5f, 1f);
 			Player.critTapsAlltime++;
@@ -219,14 +219,14 @@ public class IngameMenu : MonoBehaviour {
 			tapSliderFG.GetComponent<Image>().color = Color.white;
 			tapProdLb.GetComponent<Text>().color = Color.white;
 		}
-		tapProdLb.GetComponent<Text>().text = Constants.C.GetString("ColliderProd") + ": " + Converter.Convert(tapKlickgain);
+		tapProdLb.GetComponent<Text>().text = Constants.C.GetString("ColliderProd") + ": " + Converter.Convert(tapClickGain);
 		//Rare DarkMatter gain
 		if (Random.Range(0, (int)(3600 / (1 + Controller.artifacts[Constants.C.A.Luck].effect / 100))) == 0) {
 			Player.ChangeDarkMatter(1);
 		}
 		// Counts toward the current tick's slot of the rolling tap income.
-		tapgainArray[Controller.timer % 50] += tapKlickgain;
-		return tapKlickgain;
+		tapgainArray[Controller.timer % 50] += tapClickGain;
+		return tapClickGain;
 	}
 	
 	public void changeUpgradePoints(int add) {
@@ -299,10 +299,10 @@ public class IngameMenu : MonoBehaviour {
 		
 		// Three different upgrades out of 0 to 8: each pick is removed from the list so it cannot
 		// repeat.
-		List<int> l = new List<int>(){0, 1, 2, 3, 4, 5, 6, 7, 8};
+		List<int> unpicked = new List<int>(){0, 1, 2, 3, 4, 5, 6, 7, 8};
 		for (int i = 0; i < 3; ++i) {
-			choices[i] = l[Random.Range(0, l.Count)];
-			l.Remove(choices[i]);
+			choices[i] = unpicked[Random.Range(0, unpicked.Count)];
+			unpicked.Remove(choices[i]);
 			if (i == 0) {
 				option1Txt.text = Controller.upgrades[choices[i]].buttonTxt;
 			} else if (i == 1) {

@@ -72,8 +72,8 @@ public class SingularityPanel : MonoBehaviour {
     //For knowledge, get sum of level of all artifacts
     private double getArtifactSum(){
         int sum = 0;
-        foreach (Artifact artifct in Controller.artifacts){
-            sum += artifct.level;
+        foreach (Artifact artifact in Controller.artifacts){
+            sum += artifact.level;
         }
         return sum;
     }
@@ -82,9 +82,9 @@ public class SingularityPanel : MonoBehaviour {
     public void AscendBt(){
         // The sum has to be taken before lockBack, since lockBack may change the artifact levels.
         int sum = 0;
-        foreach(Artifact artifct in Controller.artifacts){
-            sum += artifct.level;
-            artifct.lockBack();
+        foreach(Artifact artifact in Controller.artifacts){
+            sum += artifact.level;
+            artifact.lockBack();
         }
 
         divinePowerList.verticalNormalizedPosition = 0;
