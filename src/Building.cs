@@ -216,7 +216,7 @@ public class Building
 
 	private void testRapid()
 	{
-		if (UnityEngine.Random.Range (0, 100) < (Controller.upgrades[Constants.C.U.Rapid].effect + Controller.artifacts[Constants.C.A.Rapid].effect))
+		if (UnityEngine.Random.Range (0, 100) < Controller.s.GetRapidChance())
 			isRapid = true;
 		else
 			isRapid = false;
@@ -256,7 +256,7 @@ public class Building
 		double oldCD = cd;
 		cd = origCD / (1 + (Controller.upgrades[Constants.C.U.Speed].effect + Controller.artifacts[Constants.C.A.Speed].effect)/100f) / AbilityMenu.getSpeedBoost();
 		if (isRapid)
-			cd = cd / (2 + (Controller.upgrades[Constants.C.U.RapidDmg].effect + Controller.artifacts[Constants.C.A.RapidDmg].effect) / 100f);
+			cd = cd / (2 + Controller.s.GetRapidDmg() / 100f);
 		// The remaining time is scaled in proportion so the bar keeps its progress when cd
 		// changes. This divides by the old cd, so cd must not be 0.
 		curCD *= cd / oldCD;

@@ -42,8 +42,8 @@ public class MyStats : MonoBehaviour
     tapCritProdVal.text = Converter.Convert(Controller.s.GetTapCritDmg() + 200) + "%";
     colCritVal.text = Converter.Convert(Controller.s.GetMightyChance()) + "%";
     colCritProdVal.text = Converter.Convert(Controller.s.GetMightyDmg() + 200) + "%";
-    timeCritVal.text = Converter.Convert(Controller.artifacts[Constants.C.A.Rapid].effect + Controller.upgrades[Constants.C.U.Rapid].effect) + "%";
-    timeCritProdVal.text = Converter.Convert(Controller.artifacts[Constants.C.A.RapidDmg].effect + Controller.upgrades[Constants.C.U.RapidDmg].effect + 200) + "%";
+    timeCritVal.text = Converter.Convert(Controller.s.GetRapidChance()) + "%";
+    timeCritProdVal.text = Converter.Convert(Controller.s.GetRapidDmg() + 200) + "%";
 }
 
 	public void statsBt()
